@@ -2,7 +2,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.Input;
-using Rhino.Input.Custom;
 using Rhino.PlugIns;
 using Rhino.UI;
 using System;
@@ -71,11 +70,11 @@ namespace RhinoPilotHelperPlugin
         private Functions.RhinoPilotHelperFunctions handler;
         private readonly object lockObject = new object();
 
-        private const string ENCRYPTION_KEY = "<ENCRYPTION_KEY_HEX>";
-        private const string ENCRYPTION_IV = "<ENCRYPTION_IV>";
+        private const string ENCRYPTION_KEY = "910d577b5910839c4214e847cd54b335f64a79c83725d08a6948b5a485b249e3";
+        private const string ENCRYPTION_IV = "Ch43n4GheSswMjN3";
 
         // Additional static key for the second layer of encryption
-        private const string XOR_KEY = "<XOR_KEY>";
+        private const string XOR_KEY = "GyxvG8awlFTJ1opofWEivzfG";
 
         /// <summary>
         /// Initializes a new instance of the PilotHelperServer class.
