@@ -31,7 +31,7 @@ namespace Rhino
         public string Path { get; } = "";
 
         /// <summary>The model's unit system.</summary>
-        public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Millimeters;
+        public UnitSystem ModelUnitSystem { get; } = UnitSystem.Millimeters;
 
         /// <summary>The document's objects.</summary>
         public ObjectTable Objects { get; }
