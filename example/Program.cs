@@ -28,6 +28,9 @@ namespace RhinoPilotHelperExample
             }
         }
 
+        /// <summary>
+        /// Load the RhinoPilotHelper plug-in, then run each command line until input ends
+        /// </summary>
         public static void Main()
         {
             LoadPlugIn(Assembly.Load("RhinoPilotHelperPlugin"));
