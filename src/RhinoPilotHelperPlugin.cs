@@ -304,9 +304,15 @@ namespace RhinoPilotHelperPlugin
                                         }
                                     }));
                                 }
+                                else if (client.Client.Poll(1000000, SelectMode.SelectRead))
+                                {
+                                    // More data is arriving: the packet may be incomplete, keep it and read on
+                                    continue;
+                                }
                                 else
                                 {
-                                    // If it's not our secure packet, return an unauthorized error
+                                    // If it's not our secure packet, drop it and return an unauthorized error
+                                    partialData = string.Empty;
                                     JObject unauthorizedResponse = new JObject
                                     {
                                         ["status"] = "error",

@@ -50,12 +50,20 @@ namespace RhinoPilotHelperTests
         /// </summary>
         public static JObject Send(string type, string parameters = "{}", long age = 0)
         {
+            return SendRaw(Packet(type, parameters, age));
+        }
+
+        /// <summary>
+        /// The encrypted packet of a command type; the timestamp is now, less an age in milliseconds.
+        /// </summary>
+        public static string Packet(string type, string parameters = "{}", long age = 0)
+        {
             JObject packet = new JObject
             {
                 ["data"] = new JObject { ["type"] = type, ["params"] = JObject.Parse(parameters) },
                 ["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - age
             };
-            return SendRaw(Encrypt(packet.ToString(Formatting.None)));
+            return Encrypt(packet.ToString(Formatting.None));
         }
 
         /// <summary>
@@ -79,9 +87,10 @@ namespace RhinoPilotHelperTests
         }
 
         /// <summary>
-        /// Send a packet as it is to the server on 127.0.0.1:1999, started with rphstart where it is not running.
+        /// Send packets as they are, one after the other on one connection, to the server on 127.0.0.1:1999,
+        /// started with rphstart where it is not running; return the last reply.
         /// </summary>
-        public static JObject SendRaw(string packet)
+        public static JObject SendRaw(params string[] packets)
         {
             if (!RhinoPilotHelperPlugin.RhinoPilotHelperPlugin.Instance.ServerController.IsServerRunning())
             {
@@ -91,22 +100,27 @@ namespace RhinoPilotHelperTests
             {
                 NetworkStream stream = client.GetStream();
                 stream.ReadTimeout = 10000;
-                stream.Write(Encoding.UTF8.GetBytes(packet));
                 byte[] buffer = new byte[65536];
-                string reply = "";
-                while (true)
+                JObject reply = null;
+                foreach (string packet in packets)
                 {
-                    int read = stream.Read(buffer);
-                    Assert.True(read > 0, "the server closed the connection");
-                    reply += Encoding.UTF8.GetString(buffer, 0, read);
-                    try
+                    stream.Write(Encoding.UTF8.GetBytes(packet));
+                    string text = "";
+                    for (reply = null; reply == null;)
                     {
-                        return JObject.Parse(reply);
-                    }
-                    catch (JsonReaderException)
-                    {
+                        int read = stream.Read(buffer);
+                        Assert.True(read > 0, "the server closed the connection");
+                        text += Encoding.UTF8.GetString(buffer, 0, read);
+                        try
+                        {
+                            reply = JObject.Parse(text);
+                        }
+                        catch (JsonReaderException)
+                        {
+                        }
                     }
                 }
+                return reply;
             }
         }
 

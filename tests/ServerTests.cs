@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace RhinoPilotHelperTests
@@ -17,6 +18,14 @@ namespace RhinoPilotHelperTests
             Assert.Equal(unauthorized, (string)Host.SendRaw(Convert.ToBase64String(new byte[] { 1, 2, 3, 4, 5, 6 }))["message"]);
             Assert.Equal(unauthorized, (string)Host.Send("get_document_info", age: 5 * 60 * 1000)["message"]);
             Assert.Equal("Unknown command type: no_such_command", Host.Error("no_such_command"));
+        }
+
+        [Fact]
+        public void ServerReadsAPacketOverSeveralReadsAndRecoversFromARefusedOne()
+        {
+            string points = string.Join(", ", Enumerable.Range(0, 120).Select(i => $"{{type: 'POINT', params: {{point: [{i}, 0, 0]}}}}"));
+            Assert.Equal(120, ((JArray)Host.Result("create_objects", $"{{objects: [{points}]}}")["objects"]).Count);
+            Assert.Equal("success", (string)Host.SendRaw("AAAA", Host.Packet("get_current_layer"))["status"]);
         }
 
         [Fact]

@@ -195,6 +195,11 @@ namespace RhinoPilotHelperPlugin.Commands
                 {
                     var result = client.BeginConnect(host, port, null, null);
                     var success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(2));
+                    if (!success)
+                    {
+                        // Not connected in time: disposing the client cancels the attempt
+                        return false;
+                    }
                     client.EndConnect(result);
                     return success;
                 }
