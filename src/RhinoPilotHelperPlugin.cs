@@ -176,7 +176,7 @@ namespace RhinoPilotHelperPlugin
                     if (listener.Pending())
                     {
                         TcpClient client = listener.AcceptTcpClient();
-                        RhinoApp.WriteLine($"Connected to the MCP Server");
+                        RhinoApp.WriteLine("Connected to the MCP Server");
                         
                         // Handle client in a new thread
                         Thread clientThread = new Thread(() => HandleClient(client));
@@ -235,7 +235,7 @@ namespace RhinoPilotHelperPlugin
                         if (client.Available > 0 || stream.DataAvailable)
                         {
                             // Data is available, read it
-                            RhinoApp.WriteLine($"Data available from client");
+                            RhinoApp.WriteLine("Data available from client");
                             
                             int bytesRead = stream.Read(buffer, 0, buffer.Length);
                             if (bytesRead == 0)
@@ -274,9 +274,9 @@ namespace RhinoPilotHelperPlugin
                                                 byte[] responseBytes = Encoding.UTF8.GetBytes(responseJson);
                                                 stream.Write(responseBytes, 0, responseBytes.Length);
                                             }
-                                            catch (Exception sendEx)
+                                            catch (Exception)
                                             {
-                                                RhinoApp.WriteLine($"Failed to send response - client disconnected");
+                                                RhinoApp.WriteLine("Failed to send response - client disconnected");
                                                 // Continue execution, don't throw
                                             }
                                         }
@@ -297,7 +297,7 @@ namespace RhinoPilotHelperPlugin
                                                 byte[] errorBytes = Encoding.UTF8.GetBytes(errorResponse);
                                                 stream.Write(errorBytes, 0, errorBytes.Length);
                                             }
-                                            catch (Exception sendEx)
+                                            catch (Exception)
                                             {
                                                 // If sending fails, just continue
                                             }
@@ -386,7 +386,7 @@ namespace RhinoPilotHelperPlugin
                 // Process the command
                 JObject result = ExecuteCommandInternal(cmdType, parameters);
                 
-                RhinoApp.WriteLine($"Command execution complete");
+                RhinoApp.WriteLine("Command execution complete");
                 
                 return result;
             }
