@@ -589,14 +589,14 @@ namespace RhinoPilotHelperPlugin
             try
             {
                 // Decode base64 string to bytes
-                byte[] hexBytes = Convert.FromBase64String(encryptedData);
-                string hexScrambled = Encoding.UTF8.GetString(hexBytes);
+                byte[] scrambledBytes = Convert.FromBase64String(encryptedData);
+                string scrambled = Encoding.UTF8.GetString(scrambledBytes);
                 
                 // Layer 1: Unscramble with XOR to reveal the AES payload
-                string hexString = UnscrambleString(hexScrambled);
+                string encryptedBase64 = UnscrambleString(scrambled);
                 
                 // Layer 2: Decrypt the AES data
-                string decrypted = DecryptAes(hexString);
+                string decrypted = DecryptAes(encryptedBase64);
                 
                 // Parse the JSON data
                 JObject decryptedJObj = JObject.Parse(decrypted);
