@@ -43,7 +43,7 @@ namespace RhinoPilotHelperPlugin.Commands
             if (serverController == null)
             {
                 RhinoApp.WriteLine("RhinoPilot-Helper server controller not found.");
-                return Rhino.Commands.Result.Failure;
+                return Result.Failure;
             }
 
             serverController.StartServer(); // Start the TCP server
@@ -84,7 +84,7 @@ namespace RhinoPilotHelperPlugin.Commands
             if (serverController == null)
             {
                 RhinoApp.WriteLine("RhinoPilot-Helper server controller not found.");
-                return Rhino.Commands.Result.Failure;
+                return Result.Failure;
             }
 
             serverController.StopServer(); // Stop the TCP server
@@ -245,7 +245,7 @@ namespace RhinoPilotHelperPlugin.Commands
             // Output diagnostic information
             DumpState(serverController, doc);
             
-            return Rhino.Commands.Result.Success;
+            return Result.Success;
         }
         
         /// <summary>
