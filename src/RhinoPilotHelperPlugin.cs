@@ -77,7 +77,7 @@ namespace RhinoPilotHelperPlugin
         private const string XOR_KEY = "GyxvG8awlFTJ1opofWEivzfG";
 
         /// <summary>
-        /// Initializes a new instance of the PilotHelperServer class.
+        /// Initializes a new instance of the RhinoPilotHelperServer class.
         /// </summary>
         /// <param name="host">Host IP address</param>
         /// <param name="port">Port number</param>
@@ -244,7 +244,7 @@ namespace RhinoPilotHelperPlugin
                                 break;
                             }
 
-                            // Process received data using StringBuilder-like approach
+                            // Append the received data to what is still pending
                             string receivedData = Encoding.UTF8.GetString(buffer, 0, bytesRead);
                             partialData += receivedData;
                             
@@ -737,7 +737,7 @@ namespace RhinoPilotHelperPlugin
                 server = new RhinoPilotHelperServer("127.0.0.1", 1999);
             }
             
-            server.Start(); // Notice this calls Start() without parameters
+            server.Start();
             serverStartTime = DateTime.Now;
         }
 
